@@ -13,7 +13,7 @@ namespace UnityEngine
         /// <summary>
         /// Components that are not destroyed, for FindObjectsOfType.
         /// </summary>
-        private static readonly List<Object> live = new List<Object>();
+        internal static readonly List<Object> live = new List<Object>();
 
         public string name;
 
@@ -60,11 +60,6 @@ namespace UnityEngine
         {
             return live.OfType<T>().ToArray();
         }
-
-        internal static void Register(Object component)
-        {
-            live.Add(component);
-        }
     }
 
     public class GameObject : Object
@@ -106,7 +101,7 @@ namespace UnityEngine
                 }
             }
             components.Add(component);
-            Register(component);
+            live.Add(component);
             return component;
         }
 
