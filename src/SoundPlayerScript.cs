@@ -25,7 +25,7 @@ public class SoundPlayerScript : MonoBehaviour
         }
     }
 
-    public void PlaySound(AudioClip c, float v, float volumeMultiplier = 1)
+    public void PlaySound(AudioClip clip, float volume, float volumeMultiplier = 1)
     {
         // An empty array is filled from child AudioSources on first use; if there are still none,
         // the call is dropped silently.
@@ -37,23 +37,23 @@ public class SoundPlayerScript : MonoBehaviour
                 return;
         }
 
-        mySources[sourceIndex].PlayOneShot(c, v * volumeMultiplier);
+        mySources[sourceIndex].PlayOneShot(clip, volume * volumeMultiplier);
         sourceIndex++;
         // Wraps the index so with 3 sources the plays go 0, 1, 2, 0, ...
         if (sourceIndex >= mySources.Length)
             sourceIndex = 0;
     }
 
-    public void PlaySound(Sound s) 
+    public void PlaySound(Sound sound) 
     { 
-        PlaySound(s.Clip, s.Volume);
+        PlaySound(sound.Clip, sound.Volume);
     }
 
-    public void PlaySound(Sound s, float volumeMultiplier) 
+    public void PlaySound(Sound sound, float volumeMultiplier) 
     { 
         // Multiplier is folded into the volume here, so the inner call passes 1 to avoid applying
         // it twice.
-        PlaySound(s.Clip, s.Volume * volumeMultiplier, 1f);
+        PlaySound(sound.Clip, sound.Volume * volumeMultiplier, 1f);
     }
 
     private void OnDestroy()
