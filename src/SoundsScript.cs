@@ -57,33 +57,33 @@ public class SoundsScript : MonoBehaviour
         }
     }
 
-    public void SetVolumeMultiplier(float f)
+    public void SetVolumeMultiplier(float multiplier)
     {
-        volumeMultiplier = f;
+        volumeMultiplier = multiplier;
     }
 
     public void PlaySound(string name)
     {
-        var x = GetSound(name);
+        var sound = GetSound(name);
 
-        if (x != null)
+        if (sound != null)
         {
             // Depends on SoundPlayerScript.Instance being set; the per-sound volume is multiplied
             // by the settings multiplier.
-            SoundPlayerScript.Instance.PlaySound(x, volumeMultiplier);
+            SoundPlayerScript.Instance.PlaySound(sound, volumeMultiplier);
             return;
         }
         Debug.LogError("Sound " + name + " is not defined!");
     }
 
-    public void PlaySound(AudioClip c, float volume)
+    public void PlaySound(AudioClip clip, float volume)
     {
-        if (c != null)
+        if (clip != null)
         {
-            SoundPlayerScript.Instance.PlaySound(c, volume, volumeMultiplier);
+            SoundPlayerScript.Instance.PlaySound(clip, volume, volumeMultiplier);
             return;
         }
-        Debug.LogError("Sound " + c + " is null!");
+        Debug.LogError("Sound " + clip + " is null!");
     }
 
     public Sound GetSound(string name)
