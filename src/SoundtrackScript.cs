@@ -81,9 +81,9 @@ public class SoundtrackScript : MonoBehaviour
         }
     }
 
-    public void SetVolumeMultiplier(float f)
+    public void SetVolumeMultiplier(float multiplier)
     {
-        volumeMultiplier = f;
+        volumeMultiplier = multiplier;
 
         if (soundToPlay != null)
         {
@@ -95,12 +95,12 @@ public class SoundtrackScript : MonoBehaviour
     {
         stagesDict = new Dictionary<string, StageSoundtracks>();
 
-        foreach (var x in stages)
+        foreach (var stage in stages)
         {
             // The first stage with a given name wins; later duplicates are ignored.
-            if (!stagesDict.ContainsKey(x.name))
+            if (!stagesDict.ContainsKey(stage.name))
             {
-                stagesDict.Add(x.name, x);
+                stagesDict.Add(stage.name, stage);
             }
         }
     }
@@ -112,12 +112,12 @@ public class SoundtrackScript : MonoBehaviour
     {
         if (stagesDict.ContainsKey(stageName))
         {
-            var s = stagesDict[stageName].GetRandomSoundtrack();
+            var soundtrack = stagesDict[stageName].GetRandomSoundtrack();
 
-            if (s != null)
+            if (soundtrack != null)
             {
                 // Only the target is set here; Update performs the fade out and swap.
-                soundToPlay = s;
+                soundToPlay = soundtrack;
             }
         }
     }
