@@ -81,9 +81,9 @@ public class Tutorial : MonoBehaviour
         if (stage == TutorialStage.TubeColors)
         {
             bool done = true;
-            foreach (var x in FindObjectsOfType<PathPredictor>()) 
+            foreach (var predictor in FindObjectsOfType<PathPredictor>()) 
             {
-                if (!x.pointingAtMyShotTarget)
+                if (!predictor.pointingAtMyShotTarget)
                 {
                     done = false;
                     break;
